@@ -158,6 +158,7 @@ public class SplashScene : MonoBehaviour
             Debug.LogError("Clear Cache Version:" + currentVersion + "," + versionCache);
             loadConfigVersion.ClearCacheFile();
             loadGameSetting.ClearCacheFile();
+            loadConfigSongData.ClearCacheFile();
             loadConfigLocaliation.ClearCacheFile();
             loadConfigUserLevel.ClearCacheFile();
             loadConfigIap.ClearCacheFile();
@@ -174,6 +175,7 @@ public class SplashScene : MonoBehaviour
         // Every cache is loaded first, so the game has a config even when downloads later fail.
         loadConfigVersion.LoadFromLocal(isUseOnlineConfig);
         loadGameSetting.LoadFromLocal(isUseOnlineConfig);
+        loadConfigSongData.LoadFromLocal(isUseOnlineConfig);
         loadConfigLocaliation.LoadFromLocal(isUseOnlineConfig);
         loadConfigUserLevel.LoadFromLocal(isUseOnlineConfig);
         loadConfigIap.LoadFromLocal(isUseOnlineConfig);
@@ -421,6 +423,7 @@ public class SplashScene : MonoBehaviour
 
         // The scene load is started before the purchase check, so the countdown check runs while
         // the game scene is loading.
+        InitIAPService();
         AccessGame();
         CheckBuyIapAuto();
 

@@ -540,13 +540,13 @@ namespace Cysano
 			else if (value == "RemoveAds")
 			{
 				ButtonEvent("removeAdsBtn_click", "removeAdsButton");
-				Debug.Log("[GUIManager] Product ID:" + UnityIAPScript.removeAdsID);
-				UnityIAPScript.instance.BuyRemoveAds();
+				Debug.Log("[GUIManager] Product ID:" + IAPService.REMOVE_ADS_PRODUCT_ID);
+				IAPService.Instance.BuyItemWithProductID(IAP_ITEM.REMOVE_ADS, bought => { if (bought) PurchaseComplete(); });
 			}
 			else if (value == "Restored")
 			{
 				ButtonEvent("restoredBtn_click", "restoredButton");
-				UnityIAPScript.instance.RestorePurchases();
+				IAPService.Instance.RestorePurchased();
 			}
 		}
 
@@ -562,7 +562,7 @@ namespace Cysano
 
 			Dictionary<string, object> parameters = new Dictionary<string, object>();
 			parameters.Add("name", "removeAds");
-			float productPrice = UnityIAPScript.instance.GetProductPrice("com.evvezo.pamaspaceballz.noads");
+			float productPrice = IAPService.Instance.GetUSDPrice("com.evvezo.pamaspaceballz.noads");
 			parameters.Add("value", productPrice.ToString());
 
 			Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent("iap_click", parameters, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
@@ -597,7 +597,7 @@ namespace Cysano
 			}
 			else
 			{
-				UnityIAPScript.instance.IsProductPurchased(UnityIAPScript.removeAdsID, methodToCall);
+				IAPService.Instance.IsPurachaseWithProductID(IAPService.REMOVE_ADS_PRODUCT_ID, owned => { if (owned) methodToCall(); });
 			}
 		}
 
@@ -688,7 +688,7 @@ namespace Cysano
 		/// <summary>
 		/// Bonus and normal scoring add the same value. A bonus also shows the floating text.
 		/// </summary>
-		public void ScoreUpdate(int value, bool bonus)
+		public void ScoreUpdate(int value, bool bonus = false)
 		{
 
 			if (bonus)
