@@ -1,0 +1,270 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using Cysano;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class PlayTests : GameTest
+{
+    static List<Transform> Pieces(StageScript stage) =>
+        stage.GetComponentInChildren<ShapeHolder>().transform.Cast<Transform>().Where(t => t.tag == "Score").ToList();
+
+    [Fact]
+    public void LevelIsBuiltFromItsConfig()
+    {
+        LaunchLevel(this, Level(new[] { 3, 4, 5, 6 }));
+        List<StageScript> stages = FindAll<StageScript>();
+        Assert.Equal(4, stages.Count);
+        for (int i = 1; i < 4; i++)
+        {
+            Assert.Equal(i * 30, stages[i].transform.eulerAngles.y, 2);
+            Assert.True(Vector3.Distance(stages[i - 1].MovePos[1].transform.position, stages[i].MovePos[0].transform.position) < 0.01f);
+        }
+        Image[] icons = Named("StageIndicator").transform.Cast<Transform>().Select(t => t.GetComponent<Image>()).ToArray();
+        Assert.Equal(4, icons.Length);
+        Assert.Equal(new[] { true, false, false, false }, icons.Select(i => i.color == new Color(1f, 0.8f, 0.2f)));
+        Assert.Equal("3", stages[0].GetComponentInChildren<ShapeHolder>().GetComponentInParent<StageScript>().transform.Find("StageCanvas").GetChild(0).GetComponent<Text>().text);
+        Assert.Equal(2, Pieces(stages[0]).Count);
+        Assert.All(stages.Take(3), s => Assert.NotNull(s.transform.Find("ShapeHolder").Find("Diamond")));
+        Assert.NotNull(stages[3].transform.Find("ShapeHolder").Find("Chest(Clone)"));
+    }
+
+    [Fact]
+    public void HoldingFiresABallEachIntervalUpToTheStagesBalls()
+    {
+        LaunchLevel(this, Level(new[] { 3, 3, 3, 3 }), 0.25f);
+        Hold(0.4f);
+        Assert.Equal(2, PlayerScript.instance.CurrentBalls);
+        Assert.False(Active("MenuPanel"));
+        Hold(2f);
+        Assert.Equal(3, PlayerScript.instance.CurrentBalls);
+        Assert.Equal(1, GameDetails.instance.songStart);
+        Assert.Equal(2, Logged("event song_start"));
+    }
+
+    [Fact]
+    public void APieceScoresLevelPlusOneAndTheDiamondAddsOne()
+    {
+        LaunchLevel(this, Level(new[] { 2, 3, 3, 3 }));
+        Transform holder = FindAll<StageScript>()[0].transform.Find("ShapeHolder");
+        float y = holder.position.y;
+        Hold(0.1f);
+        FrameDriver.Advance(0.3f);
+        Assert.Equal("1", TextOf("ScoreText"));
+        Assert.Equal(y - 0.5f, holder.position.y, 2);
+        Hold(0.1f);
+        FrameDriver.Advance(0.3f);
+        Assert.Equal("2", TextOf("ScoreText"));
+        Assert.Equal("1", TextOf("DiamondText"));
+        Assert.Equal(1, GameDetails.instance.totalStagesCompleted);
+    }
+
+    [Fact]
+    public void ABallThatCrossedANearMissTriggerScoresTenTimes()
+    {
+        LaunchLevel(this, Level(new[] { 3, 3, 3, 3 }, bigAngle: 20));
+        Hold(0.25f);
+        FrameDriver.Advance(0.1f);
+        Assert.Equal("10", TextOf("ScoreText"));
+        Assert.Equal("Bonus\n+10", TextOf("BonusScoreText"));
+    }
+
+    [Fact]
+    public void ClearingEveryStageOpensTheChestAndWinsTheLevel()
+    {
+        LaunchLevel(this, Level(new[] { 2, 2, 2, 2 }, levels: 2));
+        Hold(20f);
+        FrameDriver.Advance(5f);
+        Assert.True(Active("LevelPanel"));
+        Assert.Equal("Level 1", TextOf("LevelInfoText"));
+        Assert.Equal("27", TextOf("LevelScoreText"));
+        Assert.Equal("Best: 27", TextOf("LevelBestText"));
+        Assert.Equal("10", TextOf("DiamondText"));
+
+        Button("Play");
+        FrameDriver.Advance(0.5f);
+        Assert.Equal("Level 2", TextOf("CurrentLevelText"));
+        Relaunch();
+        LaunchLevel(this, Level(new[] { 2, 2, 2, 2 }, levels: 2));
+        Assert.Equal((1, 27, 10), (GameDetails.instance.playerLevel, GameDetails.instance.bestScore, GameDetails.instance.diamonds));
+    }
+
+    [Fact]
+    public void AfterTheLastLevelTheIndexWrapsToTheFirst()
+    {
+        LaunchLevel(this, Level(new[] { 2, 2, 2, 2 }));
+        Hold(20f);
+        FrameDriver.Advance(5f);
+        Assert.Equal(0, GameDetails.instance.playerLevel);
+        Assert.Equal(1, GameDetails.instance.songEnd);
+    }
+
+    [Fact]
+    public void LastStageTakesTwentyMoreHitsAndDropsItsObstaclesAfterThePieces()
+    {
+        LaunchLevel(this, Level(new[] { 3, 3, 3, 3 }));
+        GameDetails.instance.currentStage = 3;
+        Button("Home");
+        FrameDriver.Advance(1.5f);
+        Assert.Equal(22, PlayerScript.instance.MaxBalls);
+        StageScript last = FindAll<StageScript>()[3];
+        Hold(0.45f);
+        FrameDriver.Advance(0.7f);
+        Assert.False(last.BigObstacle.activeSelf);
+        Assert.False(GameDetails.instance.levelCompleted);
+    }
+
+    [Fact]
+    public void AnObstacleHitWithNoVideoFailsTheLevel()
+    {
+        IronSource.VideoFill = false;
+        LaunchLevel(this, Level(new[] { 2, 3, 3, 3 }, blockFrom: 1));
+        Hold(5f);
+        FrameDriver.Advance(1.2f);
+        Assert.True(Active("LevelPanel"));
+        Assert.True(Active("TryAgainText"));
+        Assert.False(Active("ContinuePanel"));
+        Assert.Equal(2, Logged("obtsacle=BigObstacleArm"));
+        Relaunch();
+        LaunchLevel(this, Level(new[] { 2, 3, 3, 3 }, blockFrom: 1));
+        Assert.Equal(1, GameDetails.instance.diamonds);
+    }
+
+    [Fact]
+    public void PlayAfterAFailRetriesTheLevelFromTheStart()
+    {
+        IronSource.VideoFill = false;
+        LaunchLevel(this, Level(new[] { 2, 3, 3, 3 }, blockFrom: 1));
+        Hold(5f);
+        FrameDriver.Advance(1.2f);
+        Button("Play");
+        FrameDriver.Advance(0.5f);
+        Assert.Equal((0, 0), (GameDetails.instance.currentScore, GameDetails.instance.currentStage));
+        Assert.Equal("0", TextOf("ScoreText"));
+    }
+
+    [Fact]
+    public void MenuButtonsToggleAndKeepTheSettings()
+    {
+        Launch();
+        Animator menu = Named("MenuPanel").GetComponent<Animator>();
+        Button("Settings");
+        Assert.True(menu.GetBool("SlideIn"));
+        Button("Settings");
+        Assert.False(menu.GetBool("SlideIn"));
+        Button("Shop");
+        Assert.True(Active("ShopPanel"));
+        FrameDriver.Advance(2.1f);
+        Assert.False(Active("ShopPanel"));
+        Button("Sound");
+        Button("Vibration");
+        Assert.True(Active("SoundCross") && Active("VibrationCross"));
+        Assert.Equal(0, AudioListener.volume);
+        Button("Rate");
+        Button("GDPR");
+        Assert.Equal(new[] { "https://store.example/apps/game", "https://privacy.example/privacy-policy/" }, Application.openedUrls.TakeLast(2));
+        FrameDriver.PressKey(KeyCode.Escape);
+        FrameDriver.Step();
+        Assert.True(Active("QuitPanel"));
+        Assert.Equal(0, Time.timeScale);
+        Button("ContinueGame");
+        Assert.Equal((false, 1f), (Active("QuitPanel"), Time.timeScale));
+
+        Relaunch();
+        Launch();
+        Assert.False(GameDetails.instance.isMusicOn || GameDetails.instance.isVibrationOn);
+        Assert.True(Active("SoundCross"));
+        Button("QuitGame");
+        Assert.True(FrameDriver.HasQuit);
+    }
+
+    [Fact]
+    public void SavedProgressStartsAtTheDefaultsAndSurvivesARelaunch()
+    {
+        Launch();
+        GameDetails d = GameDetails.instance;
+        Assert.Equal((true, true, true, 0, 0, 0), (d.isMusicOn, d.isVibrationOn, d.canShowAds, d.bestScore, d.diamonds, d.playerLevel));
+        d.diamonds = 5;
+        d.Save();
+        Relaunch();
+        Launch();
+        Assert.Equal(5, GameDetails.instance.diamonds);
+        GameDetails.instance.diamonds = 9;
+        GameDetails.instance.canShowAds = false;
+        GameDetails.instance.ResetGameManager();
+        Assert.Equal((0, true), (GameDetails.instance.diamonds, GameDetails.instance.canShowAds));
+    }
+
+    [Fact]
+    public void ASaveFileNamingAnotherTypeIsRefused()
+    {
+        using (FileStream f = File.Create(Path.Combine(data, "GameData.dat")))
+            new BinaryFormatter().Serialize(f, new Dictionary<string, object> { ["diamonds"] = 50 });
+        Launch();
+        Assert.Equal((0, true), (GameDetails.instance.diamonds, GameDetails.instance.isMusicOn));
+    }
+
+    [Fact]
+    public void QuitWritesTheSessionPropertiesAndCountsALongSession()
+    {
+        Launch();
+        FrameDriver.Advance(30f);
+        FrameDriver.Quit();
+        Assert.Equal(1, Logged("user property lvl = 0"));
+        Assert.Equal(1, Logged("user property song_start = 0"));
+        Assert.Equal(1, GameDetails.instance.totalSessions);
+        Relaunch();
+        Launch();
+        FrameDriver.Quit();
+        Assert.Equal(1, GameDetails.instance.totalSessions);
+        Assert.Equal(0, Logged("user property session = "));
+    }
+
+    [Fact]
+    public void EffectsFollowTheMusicAndReturnToThePool()
+    {
+        LaunchLevel(this, Level(new[] { 3, 3, 3, 3 }, sizes: "Two"));
+        Transform ring = Named("RhythmRing").transform;
+        Assert.Equal(2f, ring.localScale.x, 2);
+        AudioSource music = Named("Music").GetComponent<AudioSource>();
+        music.clip.SetData(Enumerable.Repeat(0.5f, music.clip.samples).ToArray(), 0);
+        FrameDriver.Advance(0.5f);
+        Assert.True(ring.localScale.x > 2.2f);
+
+        List<Transform> pieces = Pieces(FindAll<StageScript>()[0]);
+        Assert.Equal(new[] { 0, 9 }, pieces.Select(p => p.GetChild(0).gameObject.layer));
+        Assert.Equal(new[] { 1f, 0.8f }, pieces.Select(p => p.localScale.x));
+
+        Transform chest = FindAll<ChestScript>()[0].transform;
+        chest.GetComponent<ChestScript>().SpawnChestFX();
+        Transform fx = chest.Find("ChestFX");
+        FrameDriver.Advance(0.3f);
+        Assert.Same(ObjectPooling.instance.transform, fx.parent);
+        Assert.False(fx.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ThreeSizesCycleThroughTheirPattern()
+    {
+        LaunchLevel(this, Level(new[] { 7, 3, 3, 3 }, sizes: "Three"));
+        Assert.Equal(new[] { 1f, 0.8f, 0.6f, 0.8f, 1f, 1f }, Pieces(FindAll<StageScript>()[0]).Select(p => p.localScale.x));
+    }
+
+    [Fact]
+    public void ObstacleSpeedEasesBetweenItsPatternSteps()
+    {
+        var go = new GameObject("Spinner");
+        var rotate = go.AddComponent<RotateScript>();
+        rotate.SetSettings(new[] { new RotationElement { Speed = 100, Duration = 0.5f }, new RotationElement { Speed = 10, Duration = 5 } });
+        float Speed() { float a = go.transform.localEulerAngles.y; FrameDriver.Step(); return ((go.transform.localEulerAngles.y - a + 360) % 360) / Time.deltaTime; }
+        Assert.Equal(100, Speed(), 0);
+        FrameDriver.Advance(1f);
+        float easing = Speed();
+        Assert.InRange(easing, 40, 85);
+        FrameDriver.Advance(1f);
+        Assert.Equal(10, Speed(), 0);
+    }
+}
