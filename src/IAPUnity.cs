@@ -27,6 +27,7 @@ public class IAPUnity : SingletonMono<IAPUnity>, IStoreListener
 
     private IStoreController controller;
     private IExtensionProvider extensions;
+    private string pendingProductId;
 
     public void Init(List<string> consumables, List<string> nonConsumables, List<string> subscriptions)
     {
@@ -52,7 +53,13 @@ public class IAPUnity : SingletonMono<IAPUnity>, IStoreListener
 
     public void BuyProductID(string productId)
     {
-        if (controller == null || controller.products.WithID(productId) == null)
+        // A purchase asked for before the store has answered is made once it has.
+        if (controller == null)
+        {
+            pendingProductId = productId;
+            return;
+        }
+        if (controller.products.WithID(productId) == null)
         {
             Debug.LogError("[IAPUnity] cannot buy " + productId);
             if (onFinishPurchase != null)
@@ -106,6 +113,11 @@ public class IAPUnity : SingletonMono<IAPUnity>, IStoreListener
         if (onFinishInit != null)
         {
             onFinishInit(true);
+        }
+        if (pendingProductId != null)
+        {
+            BuyProductID(pendingProductId);
+            pendingProductId = null;
         }
     }
 
