@@ -26,7 +26,7 @@ public class PlayTests : GameTest
         Image[] icons = Named("StageIndicator").transform.Cast<Transform>().Select(t => t.GetComponent<Image>()).ToArray();
         Assert.Equal(4, icons.Length);
         Assert.Equal(new[] { true, false, false, false }, icons.Select(i => i.color == new Color(1f, 0.8f, 0.2f)));
-        Assert.Equal("3", stages[0].GetComponentInChildren<ShapeHolder>().GetComponentInParent<StageScript>().transform.Find("StageCanvas").GetChild(0).GetComponent<Text>().text);
+        Assert.Equal("3", stages[0].transform.Find("StageCanvas").Find("ShapeCountText").GetComponent<Text>().text);
         Assert.Equal(2, Pieces(stages[0]).Count);
         Assert.All(stages.Take(3), s => Assert.NotNull(s.transform.Find("ShapeHolder").Find("Diamond")));
         Assert.NotNull(stages[3].transform.Find("ShapeHolder").Find("Chest(Clone)"));

@@ -55,6 +55,7 @@ public class SplashTests : GameTest
 
         File.Move(Path.Combine(server, "user_level.bak"), Path.Combine(server, "user_level.json"));
         Find<SplashScene>().Retry();
+        Assert.Equal(0.75f, Named("LoadingBar").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
         FrameDriver.Advance(1f);
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.Equal(1, Logged("Download game_version from"));
@@ -72,6 +73,7 @@ public class SplashTests : GameTest
         Assert.Equal(1, Logged("Download game_version from"));
         Assert.Equal(0, Logged("Download game_setting from") + Logged("Download user_level from") + Logged("Download iap_data from"));
         Assert.Equal("YOUR_IRONSOURCE_APP_KEY", ConfigManager.Instance.ConfigGameSetting.IRONSRC_ANDROID_KEY);
+        Assert.Equal(2, PlayerPrefs.GetInt("Pref_Session_Count"));
 
         Relaunch();
         Application.version = "2.0";
