@@ -117,13 +117,18 @@ public class PlayTests : GameTest
         Assert.False(GameDetails.instance.levelCompleted);
     }
 
-    [Fact]
-    public void AnObstacleHitWithNoVideoFailsTheLevel()
+    void FailOnTheSecondStage()
     {
         IronSource.VideoFill = false;
         LaunchLevel(this, Level(new[] { 2, 3, 3, 3 }, blockFrom: 1));
         Hold(5f);
         FrameDriver.Advance(1.2f);
+    }
+
+    [Fact]
+    public void AnObstacleHitWithNoVideoFailsTheLevel()
+    {
+        FailOnTheSecondStage();
         Assert.True(Active("LevelPanel"));
         Assert.True(Active("TryAgainText"));
         Assert.False(Active("ContinuePanel"));
@@ -136,10 +141,7 @@ public class PlayTests : GameTest
     [Fact]
     public void PlayAfterAFailRetriesTheLevelFromTheStart()
     {
-        IronSource.VideoFill = false;
-        LaunchLevel(this, Level(new[] { 2, 3, 3, 3 }, blockFrom: 1));
-        Hold(5f);
-        FrameDriver.Advance(1.2f);
+        FailOnTheSecondStage();
         Button("Play");
         FrameDriver.Advance(0.5f);
         Assert.Equal((0, 0), (GameDetails.instance.currentScore, GameDetails.instance.currentStage));

@@ -96,7 +96,7 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            if (type.IsSerializable && type.IsClass && type.Namespace != "System")
+            if (type.IsClass && Attribute.IsDefined(type, typeof(SerializableAttribute)) && type.Namespace != "System")
             {
                 object copy = MemberwiseCloneOf(v);
                 FixFields(copy, map);

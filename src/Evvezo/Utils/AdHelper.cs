@@ -90,23 +90,21 @@ namespace Evvezo.Utils
 
         internal void OnRewardVideoWatched()
         {
-            Action success = onRewardSuccess;
-            onRewardSuccess = null;
-            onRewardFail = null;
-            if (success != null)
-            {
-                success();
-            }
+            EndRewardVideo(onRewardSuccess);
         }
 
         internal void OnRewardVideoFailed()
         {
-            Action fail = onRewardFail;
+            EndRewardVideo(onRewardFail);
+        }
+
+        private void EndRewardVideo(Action result)
+        {
             onRewardSuccess = null;
             onRewardFail = null;
-            if (fail != null)
+            if (result != null)
             {
-                fail();
+                result();
             }
         }
 
@@ -115,8 +113,7 @@ namespace Evvezo.Utils
         /// </summary>
         internal void OnRewardVideoClosed()
         {
-            onRewardSuccess = null;
-            onRewardFail = null;
+            EndRewardVideo(null);
         }
     }
 }
