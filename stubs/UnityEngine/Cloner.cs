@@ -54,7 +54,7 @@ namespace UnityEngine
             foreach (Component c in source.components)
             {
                 if (c is Transform) continue;
-                var cc = (Component)MemberwiseCloneOf(c);
+                var cc = c is MonoBehaviour ? SerializedCopy(c) : (Component)MemberwiseCloneOf(c);
                 cc.gameObject = copy;
                 cc.destroyed = false;
                 cc.OnCloned();
@@ -63,6 +63,18 @@ namespace UnityEngine
             }
             foreach (Transform child in st.children) CopyTree(child.gameObject, ct, map);
             if (!source.activeSelf) copy.SetActive(false);
+            return copy;
+        }
+
+        /// <summary>A new script that has only the serialized fields of the original, as the engine copies.</summary>
+        static Component SerializedCopy(Component original)
+        {
+            var copy = (Component)Activator.CreateInstance(original.GetType());
+            ((Behaviour)copy).isEnabled = ((Behaviour)original).isEnabled;
+            for (Type t = original.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField)))
+                        f.SetValue(copy, f.GetValue(original));
             return copy;
         }
 

@@ -16,12 +16,12 @@ namespace UnityEngine
         public bool isKinematic;
         public float mass = 1f;
         public RigidbodyConstraints constraints;
-        internal readonly HashSet<Collider> contacts = new HashSet<Collider>();
+        internal HashSet<Collider> contacts = new HashSet<Collider>();
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
             velocity += mode == ForceMode.Impulse ? force / mass : force / mass * Time.deltaTime;
 
-        internal override void OnCloned() => typeof(Rigidbody).GetField("contacts", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, new HashSet<Collider>());
+        internal override void OnCloned() => contacts = new HashSet<Collider>();
     }
 
     public class Collider : Component

@@ -60,11 +60,11 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         internal string Flags() => string.Concat(bools.Where(b => b.Value).Select(b => " " + b.Key));
-        internal override void OnCloned() => typeof(Animator).GetField("bools", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, new Dictionary<string, bool>());
+        internal override void OnCloned() => bools = new Dictionary<string, bool>(bools);
     }
 
     public class ParticleSystem : Component
