@@ -19,10 +19,13 @@ public abstract class GameTest : IDisposable
 
     protected GameTest() => Relaunch();
 
+    /// <summary>Also fails a test whose scripts threw inside the frame loop.</summary>
     public void Dispose()
     {
+        string error = FrameDriver.Log.Find(l => l != null && l.StartsWith("Exception in"));
         FrameDriver.Reset();
         Directory.Delete(data, true);
+        Assert.Null(error);
     }
 
     /// <summary>Ends the app and starts it again with the same data folder.</summary>
