@@ -61,8 +61,9 @@ public class AdsTests : GameTest
         if (way == "countdown ran out") FrameDriver.Advance(3f);
         else Button(way == "panel closed" ? "CloseRevivePanel" : "ReviveVideo");
         Assert.True(Active("LevelPanel") && Active("TryAgainText"));
-        FrameDriver.Advance(3f);
         Assert.False(Active("ContinuePanel"));
+        FrameDriver.Advance(3f);
+        Assert.Equal(2, Logged("event song_fail"));
         Assert.Equal(1f, Time.timeScale);
     }
 

@@ -18,6 +18,7 @@ public class SplashTests : GameTest
         Assert.Equal(order.OrderBy(i => i), order);
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.True(Active("MenuPanel"));
+        Assert.False(Named("AudioManager").GetComponent<AudioSource>().isPlaying);
         Assert.Equal("Level 1", TextOf("CurrentLevelText"));
         Assert.Equal(1, Logged("event SplashLoading_Step7_InitialService"));
         Assert.Equal(1, PlayerPrefs.GetInt("Pref_Session_Count"));

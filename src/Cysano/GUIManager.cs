@@ -492,6 +492,8 @@ namespace Cysano
 					videoAdsEndTime = Time.realtimeSinceStartup;
 					videoWatchedTime += (videoAdsEndTime - videoAdsStartTime);
 					GameDetails.instance.totalVideoTime += (videoAdsEndTime - videoAdsStartTime);
+					startTimer = false;
+					reviveMenuUI.continuePanel.SetActive(false);
 					LevelFailedUI();
 				}
 			}

@@ -33,6 +33,7 @@ namespace Cysano
 
         public void LoadGameScene(string sceneName)
         {
+            AudioManager.Instance.StopBackgroundSong();
             SceneManager.LoadScene(sceneName);
         }
     }

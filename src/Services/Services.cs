@@ -78,6 +78,17 @@ public class AudioManager : SingletonMono<AudioManager>
         source.loop = true;
         source.Play();
     }
+
+    /// <summary>
+    /// The song belongs to the splash; it stops when the splash opens the game scene.
+    /// </summary>
+    public void StopBackgroundSong()
+    {
+        if (source != null)
+        {
+            source.Stop();
+        }
+    }
 }
 
 /// <summary>

@@ -134,6 +134,7 @@ namespace UnityEngine
 
         public void Stop()
         {
+            if (isPlaying) Debug.Log("[Audio] " + name + " stops " + clip.name);
             isPlaying = false;
             time = 0;
         }
