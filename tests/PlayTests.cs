@@ -45,19 +45,28 @@ public class PlayTests : GameTest
         Assert.Equal(2, Logged("event song_start"));
     }
 
+    /// <summary>Reopens the game scene at the second level (playerLevel 1).</summary>
+    static void SecondLevel()
+    {
+        Details.playerLevel = 1;
+        Button("Home");
+        FrameDriver.Advance(1.5f);
+    }
+
     [Fact]
     public void APieceScoresLevelPlusOneAndTheDiamondAddsOne()
     {
-        LaunchLevel(this, Level(new[] { 2, 3, 3, 3 }));
+        LaunchLevel(this, Level(new[] { 2, 3, 3, 3 }, levels: 2));
+        SecondLevel();
         Transform holder = FindAll<StageScript>()[0].transform.Find("ShapeHolder");
         float y = holder.position.y;
         Hold(0.1f);
         FrameDriver.Advance(0.3f);
-        Assert.Equal("1", TextOf("ScoreText"));
+        Assert.Equal("2", TextOf("ScoreText"));
         Assert.Equal(y - 0.5f, holder.position.y, 2);
         Hold(0.1f);
         FrameDriver.Advance(0.3f);
-        Assert.Equal("2", TextOf("ScoreText"));
+        Assert.Equal("3", TextOf("ScoreText"));
         Assert.Equal("1", TextOf("DiamondText"));
         Assert.Equal(1, GameDetails.instance.totalStagesCompleted);
     }
@@ -65,11 +74,12 @@ public class PlayTests : GameTest
     [Fact]
     public void ABallThatCrossedANearMissTriggerScoresTenTimes()
     {
-        LaunchLevel(this, Level(new[] { 3, 3, 3, 3 }, bigAngle: 20));
+        LaunchLevel(this, Level(new[] { 3, 3, 3, 3 }, bigAngle: 20, levels: 2));
+        SecondLevel();
         Hold(0.25f);
         FrameDriver.Advance(0.1f);
-        Assert.Equal("10", TextOf("ScoreText"));
-        Assert.Equal("Bonus\n+10", TextOf("BonusScoreText"));
+        Assert.Equal("20", TextOf("ScoreText"));
+        Assert.Equal("Bonus\n+20", TextOf("BonusScoreText"));
     }
 
     [Fact]
@@ -200,12 +210,21 @@ public class PlayTests : GameTest
         Assert.Equal((0, true), (GameDetails.instance.diamonds, GameDetails.instance.canShowAds));
     }
 
+    [System.Serializable]
+    class Foreign
+    {
+        public static bool built;
+        [System.Runtime.Serialization.OnDeserialized]
+        void Built(System.Runtime.Serialization.StreamingContext context) => built = true;
+    }
+
     [Fact]
     public void ASaveFileNamingAnotherTypeIsRefused()
     {
         using (FileStream f = File.Create(Path.Combine(data, "GameData.dat")))
-            new BinaryFormatter().Serialize(f, new Dictionary<string, object> { ["diamonds"] = 50 });
+            new BinaryFormatter().Serialize(f, new Foreign());
         Launch();
+        Assert.False(Foreign.built);
         Assert.Equal((0, true), (GameDetails.instance.diamonds, GameDetails.instance.isMusicOn));
     }
 
@@ -260,13 +279,15 @@ public class PlayTests : GameTest
     {
         var go = new GameObject("Spinner");
         var rotate = go.AddComponent<RotateScript>();
-        rotate.SetSettings(new[] { new RotationElement { Speed = 100, Duration = 0.5f }, new RotationElement { Speed = 10, Duration = 5 } });
+        rotate.SetSettings(new[] { new RotationElement { Speed = 100, Duration = 0.5f }, new RotationElement { Speed = 10, Duration = 0.5f } });
         float Speed() { float a = go.transform.localEulerAngles.y; FrameDriver.Step(); return ((go.transform.localEulerAngles.y - a + 360) % 360) / Time.deltaTime; }
         Assert.Equal(100, Speed(), 0);
+        // Halfway through a slow-down or a speed-up the eases give about 74; a straight line gives 55.
         FrameDriver.Advance(1f);
-        float easing = Speed();
-        Assert.InRange(easing, 40, 85);
-        FrameDriver.Advance(1f);
+        Assert.InRange(Speed(), 65, 80);
+        FrameDriver.Advance(0.5f);
         Assert.Equal(10, Speed(), 0);
+        FrameDriver.Advance(0.9f);
+        Assert.InRange(Speed(), 65, 80);
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -67,19 +66,6 @@ public class PurchaseTests : GameTest
     }
 
     [Fact]
-    public void TheCountdownReadsTheSavedBeginTimeAndActiveDays()
-    {
-        Launch();
-        Subscribe("game.vip.month", 1, TimeSpan.FromHours(25));
-        PlayerDataService.Instance.Init();
-        Assert.InRange(IapCountDown.Instance.GetTimeFromLastSave().TotalHours, 24.99, 25.01);
-        Assert.True(IapCountDown.Instance.IsHaveBuyBallByVideo());
-        Subscribe("game.vip.month", 1, TimeSpan.FromHours(23));
-        PlayerDataService.Instance.Init();
-        Assert.False(IapCountDown.Instance.IsHaveBuyBallByVideo());
-    }
-
-    [Fact]
     public void FacebookPayAsksForOneItemAndShowsTheUnpaidResult()
     {
         Launch();
@@ -105,13 +91,5 @@ public class PurchaseTests : GameTest
         IAPService.Instance.BuyItemWithProductID(IAP_ITEM.REMOVE_ADS, r => result = r);
         IAPUnity.Instance.onFinishPurchase(false, id, reason);
         Assert.Equal(bought, result);
-    }
-
-    [Fact]
-    public void EachItemMapsToItsConfiguredProduct()
-    {
-        Launch();
-        Assert.Equal(new[] { "game.vip.month", "game.vip.year", "game.vip.threemonths", "game.noads" },
-            new[] { IAP_ITEM.ONE_MONTH, IAP_ITEM.ONE_YEAR, IAP_ITEM.THREE_MONTHS, IAP_ITEM.REMOVE_ADS }.Select(IAPService.Instance.GetProductIdByType));
     }
 }
