@@ -11,7 +11,7 @@ namespace DG.Tweening
     public delegate void TweenCallback();
     public delegate void TweenCallback<in T>(T value);
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InCubic, OutCubic }
+    public enum Ease { Linear, OutQuad, InCubic }
 
     public class Tween
     {
@@ -27,19 +27,7 @@ namespace DG.Tweening
         public Tween SetEase(Ease value) { ease = value; return this; }
         public Tween OnComplete(TweenCallback callback) { onComplete = callback; return this; }
         public Tween Play() => this;
-        public void Kill(bool complete = false)
-        {
-            if (complete && !killed) Finish();
-            killed = true;
-        }
-
-        void Finish()
-        {
-            if (!begun) { begun = true; begin?.Invoke(); }
-            apply(1f);
-            killed = true;
-            onComplete?.Invoke();
-        }
+        public void Kill() => killed = true;
 
         internal void Update(float dt)
         {
@@ -49,17 +37,16 @@ namespace DG.Tweening
             if (elapsed < delay) return;
             if (!begun) { begun = true; begin?.Invoke(); }
             float t = duration <= 0 ? 1 : Math.Min(1f, (elapsed - delay) / duration);
-            if (t >= 1f) Finish();
-            else apply(Eased(t));
+            apply(Eased(t));
+            if (t < 1f) return;
+            killed = true;
+            onComplete?.Invoke();
         }
 
         float Eased(float t) => ease switch
         {
             Ease.Linear => t,
-            Ease.InQuad => t * t,
-            Ease.InOutQuad => t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t),
             Ease.InCubic => t * t * t,
-            Ease.OutCubic => 1 - (1 - t) * (1 - t) * (1 - t),
             _ => 1 - (1 - t) * (1 - t),
         };
     }

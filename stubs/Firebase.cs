@@ -13,8 +13,6 @@ namespace Firebase.Analytics
     {
         internal readonly string name, value;
         public Parameter(string name, string value) { this.name = name; this.value = value; }
-        public Parameter(string name, long value) : this(name, value.ToString()) { }
-        public Parameter(string name, double value) : this(name, value.ToString(System.Globalization.CultureInfo.InvariantCulture)) { }
     }
 
     public static class FirebaseAnalytics

@@ -1,6 +1,6 @@
 // Stand-in for the IronSource ads SDK: it loads and plays an ad at once, raising its events in the
-// SDK's order. Switches let a run have no video fill, no interstitial fill, a video closed early or
-// a failed video show.
+// SDK's order. Switches let a run have no video fill, no interstitial fill, a video closed early,
+// a failed video show or a click on the interstitial.
 using System;
 using UnityEngine;
 
@@ -101,7 +101,7 @@ public class IronSource
     public void showRewardedVideo()
     {
         Debug.Log("[IronSource] rewarded video shown");
-        if (VideoShowFails) IronSourceEvents.RaiseVideoShowFailed(new IronSourceError(509, "Show failed"));
+        if (VideoShowFails) IronSourceEvents.RaiseVideoShowFailed(new IronSourceError(1, "Show failed"));
         else IronSourceEvents.RaiseVideo(!CloseVideoEarly);
     }
 
@@ -109,7 +109,7 @@ public class IronSource
     {
         interstitialLoaded = InterstitialFill;
         if (InterstitialFill) IronSourceEvents.RaiseInterstitialReady();
-        else IronSourceEvents.RaiseInterstitialLoadFailed(new IronSourceError(509, "No fill"));
+        else IronSourceEvents.RaiseInterstitialLoadFailed(new IronSourceError(2, "No fill"));
     }
 
     public void showInterstitial()

@@ -8,9 +8,9 @@ using System.Linq;
 namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseFailureReason { ProductUnavailable, UserCancelled, DuplicateTransaction }
+    public enum InitializationFailureReason { }
+    public enum PurchaseProcessingResult { Complete }
 
     public static class StoreStandIn
     {
@@ -30,7 +30,6 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public string localizedPriceString => "$0.99";
-        public decimal localizedPrice => 0.99m;
     }
 
     public class Product
@@ -43,7 +42,6 @@ namespace UnityEngine.Purchasing
     public class ProductCollection
     {
         internal readonly List<Product> list = new List<Product>();
-        public Product[] all => list.ToArray();
         public Product WithID(string id) => list.FirstOrDefault(p => p.definition.id == id);
     }
 

@@ -1,13 +1,14 @@
 // Stand-ins for the smaller SDKs: NiceVibrations (haptics), Facebook (init and the canvas payment,
-// which is billing and answers unpaid), AppsFlyer (attribution), local notifications, and the TMPro
-// namespace. Each writes its calls to the log.
+// which is billing and answers unpaid, and the SDK example's menu, MenuBase), AppsFlyer
+// (attribution), Android local notifications, and the TMPro namespace. Haptics, Facebook, AppsFlyer
+// and the scheduled or cleared notifications are written to the log.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace MoreMountains.NiceVibrations
 {
-    public enum HapticTypes { Selection, Success, Warning, Failure, LightImpact, MediumImpact, HeavyImpact }
+    public enum HapticTypes { LightImpact }
 
     public static class MMVibrationManager
     {
@@ -18,10 +19,7 @@ namespace MoreMountains.NiceVibrations
 namespace TMPro
 {
     // A namespace exists in a referenced assembly only through a type.
-    public class TMP_Text : Behaviour
-    {
-        public string text = string.Empty;
-    }
+    public class TMP_Text : Behaviour { }
 }
 
 namespace Facebook.Unity
@@ -95,8 +93,8 @@ namespace Facebook.Unity.Example
 
         protected void HandleResult(IResult result)
         {
-            LastResponse = result == null ? "Null Response" : !string.IsNullOrEmpty(result.Error) ? "Error Response: " + result.Error
-                : result.Cancelled ? "Cancelled Response: " + result.RawResult : "Success Response: " + result.RawResult;
+            LastResponse = result == null ? "No result" : !string.IsNullOrEmpty(result.Error) ? "Failed: " + result.Error
+                : result.Cancelled ? "Not paid, cancelled: " + result.RawResult : "Paid: " + result.RawResult;
             Debug.Log("[Facebook] " + LastResponse);
         }
     }
@@ -116,7 +114,7 @@ namespace AppsFlyerSDK
 
 namespace Unity.Notifications.Android
 {
-    public enum Importance { Low, Default, High }
+    public enum Importance { Default }
 
     public class AndroidNotificationChannel
     {
@@ -132,7 +130,6 @@ namespace Unity.Notifications.Android
 
     public class AndroidNotificationIntentData
     {
-        public int Id;
         public AndroidNotification Notification;
     }
 

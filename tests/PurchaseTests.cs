@@ -73,11 +73,11 @@ public class PurchaseTests : GameTest
         GUILayout.Press("Call Pay");
         FrameDriver.Step();
         Assert.Equal(1, Logged("[Facebook] Pay coins action=purchaseitem quantity=1"));
-        Assert.StartsWith("Cancelled Response", Facebook.Unity.Example.MenuBase.LastResponse);
+        Assert.StartsWith("Not paid", Facebook.Unity.Example.MenuBase.LastResponse);
         GUILayout.Type("Product: ", "");
         GUILayout.Press("Call Pay");
         FrameDriver.Step();
-        Assert.StartsWith("Error Response", Facebook.Unity.Example.MenuBase.LastResponse);
+        Assert.StartsWith("Failed", Facebook.Unity.Example.MenuBase.LastResponse);
     }
 
     [Theory]

@@ -20,7 +20,6 @@ namespace UnityEngine
             return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
@@ -50,8 +49,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; internal set; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -128,12 +125,7 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         internal bool isEnabled = true;
-        public bool enabled
-        {
-            get => isEnabled;
-            set { isEnabled = value; FrameDriver.Refresh(gameObject); }
-        }
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
+        public bool enabled => isEnabled;
     }
 
     public class Coroutine
@@ -169,7 +161,6 @@ namespace UnityEngine
 
         public Transform parent => parentTransform;
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 

@@ -6,20 +6,19 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112 }
-    public enum ForceMode { Force, Impulse }
+    public enum RigidbodyConstraints { FreezeRotation = 1 }
+    public enum ForceMode { Impulse }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity;
         public bool useGravity = true;
         public bool isKinematic;
-        public float mass = 1f;
         public RigidbodyConstraints constraints;
         internal HashSet<Collider> contacts = new HashSet<Collider>();
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
-            velocity += mode == ForceMode.Impulse ? force / mass : force / mass * Time.deltaTime;
+        /// <summary>An impulse on a body of unit mass.</summary>
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
 
         internal override void OnCloned() => contacts = new HashSet<Collider>();
     }

@@ -1,5 +1,6 @@
 // Stand-in for the engine's rendering, animation, particle and audio parts. Nothing is drawn: each
-// keeps the state that the scripts set, and audio sources play their clips' samples in time.
+// keeps the state that is read back (colours, animator flags; material keywords and emission colours
+// only drawing would read, so they are dropped), and audio sources play their clips' samples in time.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,27 +10,20 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
-        readonly HashSet<string> keywords = new HashSet<string>();
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Material(string name) { this.name = name; }
         public Material(Material source)
         {
             name = source.name;
             color = source.color;
-            keywords.UnionWith(source.keywords);
-            foreach (var pair in source.colors) colors[pair.Key] = pair.Value;
         }
 
-        public void EnableKeyword(string keyword) => keywords.Add(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
-        public void SetColor(string property, Color value) => colors[property] = value;
-        public Color GetColor(string property) => colors.TryGetValue(property, out Color c) ? c : default;
+        public void EnableKeyword(string keyword) { }
+        public void SetColor(string property, Color value) { }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
         public Material sharedMaterial = new Material("Default-Material");
         bool instanced;
@@ -82,8 +76,7 @@ namespace UnityEngine
 
     public class ReflectionProbe : Behaviour
     {
-        public int renderCount;
-        public int RenderProbe() => ++renderCount;
+        public void RenderProbe() { }
     }
 
     public class Camera : Behaviour { }
@@ -122,7 +115,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f, time;
+        public float pitch = 1f, time;
         public bool loop;
         public bool isPlaying { get; private set; }
 
@@ -139,12 +132,12 @@ namespace UnityEngine
             time = 0;
         }
 
-        /// <summary>The samples most recently played, scaled by the volumes; silence when stopped.</summary>
+        /// <summary>The samples most recently played, scaled by the listener's volume; silence when stopped.</summary>
         public void GetOutputData(float[] samples, int channel)
         {
             int end = clip == null ? 0 : (int)(time * clip.frequency);
             for (int i = 0; i < samples.Length; i++)
-                samples[i] = isPlaying ? clip.Sample(end - samples.Length + i, channel) * volume * AudioListener.volume : 0;
+                samples[i] = isPlaying ? clip.Sample(end - samples.Length + i, channel) * AudioListener.volume : 0;
         }
 
         internal void Advance(float dt)

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 
@@ -13,13 +12,12 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeScale = 1f;
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum KeyCode { Escape }
 
     public static class Input
     {
@@ -40,17 +38,16 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => FrameDriver.Write(message?.ToString());
-        public static void LogWarning(object message) => FrameDriver.Write("Warning: " + message);
         public static void LogError(object message) => FrameDriver.Write("Error: " + message);
     }
 
-    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor }
+    public enum RuntimePlatform { Android }
 
     public static class Application
     {
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-data");
         public static string version { get; set; } = "1.0";
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate;
         public static readonly List<string> openedUrls = new List<string>();
 
@@ -67,13 +64,11 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 2160;
-        public static bool fullScreen;
 
         public static void SetResolution(int w, int h, bool full)
         {
             width = w;
             height = h;
-            fullScreen = full;
         }
     }
 
@@ -111,8 +106,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
         public static void SetString(string key, string value) => Set(key, value);
         public static void SetInt(string key, int value) => Set(key, value.ToString());
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void Save() { }
     }
 
     public static class AudioListener
@@ -122,13 +115,12 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string operatingSystem { get; set; } = "Android OS 13 / API-33 (stand-in device)";
-        public static string deviceUniqueIdentifier { get; set; } = "stand-in-device-0001";
+        public static string operatingSystem => "Android OS 13 / API-33 (stand-in device)";
+        public static string deviceUniqueIdentifier => "stand-in-device-0001";
     }
 
     public static class AudioSettings
     {
-        public static int outputSampleRate = 48000;
         public static void GetDSPBufferSize(out int bufferLength, out int numBuffers)
         {
             bufferLength = 256;
@@ -172,19 +164,8 @@ namespace UnityEngine
         static object Read(JsonElement e, Type type)
         {
             if (type == typeof(string)) return e.ValueKind == JsonValueKind.String ? e.GetString() : e.ToString();
-            if (type == typeof(int)) return e.ValueKind == JsonValueKind.Number ? (int)e.GetDouble() : int.Parse(e.GetString());
-            if (type == typeof(float)) return e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : float.Parse(e.GetString(), System.Globalization.CultureInfo.InvariantCulture);
-            if (type == typeof(double)) return e.GetDouble();
-            if (type == typeof(long)) return e.GetInt64();
-            if (type == typeof(bool)) return e.GetBoolean();
-            if (type.IsEnum) return Enum.ToObject(type, e.GetInt32());
-            if (type.IsArray)
-            {
-                var items = e.EnumerateArray().Select(i => Read(i, type.GetElementType())).ToArray();
-                var array = Array.CreateInstance(type.GetElementType(), items.Length);
-                for (int i = 0; i < items.Length; i++) array.SetValue(items[i], i);
-                return array;
-            }
+            if (type == typeof(int)) return (int)e.GetDouble();
+            if (type == typeof(float)) return (float)e.GetDouble();
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (System.Collections.IList)Activator.CreateInstance(type);

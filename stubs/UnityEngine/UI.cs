@@ -12,7 +12,6 @@ namespace UnityEngine.UI
     {
         public string text = string.Empty;
         public Font font;
-        public Color color = Color.white;
     }
 
     public class Image : Behaviour
@@ -80,14 +79,8 @@ namespace UnityEngine
 
     public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
         public event Action<AsyncOperation> completed;
-        internal void Complete()
-        {
-            isDone = true;
-            completed?.Invoke(this);
-        }
+        internal void Complete() => completed?.Invoke(this);
     }
 }
 
@@ -100,7 +93,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
@@ -124,7 +117,7 @@ namespace UnityEngine.Networking
                 if (path == null || path.Contains("://"))
                 {
                     result = Result.ConnectionError;
-                    error = "Cannot resolve destination host";
+                    error = "No network in the stand-in: only file links are read";
                 }
                 else if (!File.Exists(path))
                 {
@@ -142,7 +135,5 @@ namespace UnityEngine.Networking
             });
             return op;
         }
-
-        public void Dispose() { }
     }
 }
