@@ -158,3 +158,7 @@ namespace Cysano
         }
     }
 }
+
+namespace Common
+{
+}

@@ -19,3 +19,16 @@ namespace Cysano
         }
     }
 }
+
+public static class RectTransformExtensions
+{
+    public static void SetWidth(this RectTransform rectTransform, float width)
+    {
+        rectTransform.sizeDelta = new Vector2(width, rectTransform.sizeDelta.y);
+    }
+
+    public static void SetHeight(this RectTransform rectTransform, float height)
+    {
+        rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, height);
+    }
+}
