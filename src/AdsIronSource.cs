@@ -182,12 +182,13 @@ public class AdsIronSource : AdsProvider
     private void ShowReadyInterstitial()
     {
         // When AdHelper refuses, the show is reported as a failure rather than silently skipped.
+        // The pending show is cleared first either way, so a refusal does not block later shows.
+        this.showingInterstitial = false;
         if (!Evvezo.Utils.AdHelper.CanShowInterstitial())
         {
             this.OnInterstitialFailed();
             return;
         }
-        this.showingInterstitial = false;
         try
         {
             IronSource.Agent.showInterstitial();

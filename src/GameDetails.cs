@@ -257,20 +257,23 @@ public class GameDetails : MonoBehaviour
         {
 
             BinaryFormatter bf = new BinaryFormatter();
-            // Create truncates any existing save before anything is written to it.
-            file = File.Create(Application.persistentDataPath + "/GameData.dat");
+            // The data is written to a new file that replaces the save only once it is whole, so a
+            // failed write keeps the last save.
+            file = File.Create(Application.persistentDataPath + "/GameData.dat.tmp");
             if (data != null)
             {
                 //Before Saving Data, we put all vriable data in our public data variable
                 SetData();
                 bf.Serialize(file, data);
+                file.Close();
+                File.Move(Application.persistentDataPath + "/GameData.dat.tmp", Application.persistentDataPath + "/GameData.dat", true);
             }
 
         }
-        catch (Exception)
+        catch (Exception e)
         {
 
-
+            Debug.LogError("GameDetails - save failed, the last save is kept: " + e.Message);
         }
         finally
         {

@@ -106,7 +106,7 @@ public class AdsTests : GameTest
     [Fact]
     public void RemoteDelaysOverrideOnlyWhenTheyParseAboveZero()
     {
-        Launch(new Dictionary<string, string> { ["FIRST_INTERSTITIAL_DELAY"] = "abc", ["BWT_INTERSTITIAL_DELAY"] = "0", ["MAXGAMES_INTERSTITIAL_DELAY"] = "3", ["REWARD_INTERSTITIAL_DELAY"] = "-5" });
+        Launch(new Dictionary<string, string> { ["FIRST_INTERSTITIAL_DELAY"] = "abc", ["BWT_INTERSTITIAL_DELAY"] = "0", ["MAXGAMES_INTERSTITIAL_DELAY"] = "3", ["REWARD_INTERSTITIAL_DELAY"] = "-5", ["SKIP_BUTTON_TIME"] = "abc", ["FIRE_RATE"] = "abc" });
         Assert.Equal((30, 30, 3, 30), (ConfigScript.FIRST_INTERSTITIAL_DELAY, ConfigScript.BWT_INTERSTITIAL_DELAY, ConfigScript.MAXGAMES_INTERSTITIAL_DELAY, ConfigScript.REWARD_INTERSTITIAL_DELAY));
     }
 

@@ -15,7 +15,7 @@ public class PlayTests : GameTest
     [Fact]
     public void LevelIsBuiltFromItsConfig()
     {
-        LaunchLevel(this, Level(new[] { 3, 4, 5, 6 }));
+        LaunchLevel(this, Level(new[] { 5, 4, 5, 6 }));
         List<StageScript> stages = FindAll<StageScript>();
         Assert.Equal(4, stages.Count);
         for (int i = 1; i < 4; i++)
@@ -26,8 +26,10 @@ public class PlayTests : GameTest
         Image[] icons = Named("StageIndicator").transform.Cast<Transform>().Select(t => t.GetComponent<Image>()).ToArray();
         Assert.Equal(4, icons.Length);
         Assert.Equal(new[] { true, false, false, false }, icons.Select(i => i.color == new Color(1f, 0.8f, 0.2f)));
-        Assert.Equal("3", stages[0].transform.Find("StageCanvas").Find("ShapeCountText").GetComponent<Text>().text);
-        Assert.Equal(2, Pieces(stages[0]).Count);
+        Assert.Equal("5", stages[0].transform.Find("StageCanvas").Find("ShapeCountText").GetComponent<Text>().text);
+        Assert.Equal(4, Pieces(stages[0]).Count);
+        // The lit pieces take the gradient's colour at their place in the stack: 1/5 and 3/5.
+        Assert.Equal(new[] { 0.8f, 0.4f }, Pieces(stages[0]).Where(p => p.GetChild(0).gameObject.layer == 0).Select(p => (float)System.Math.Round(p.GetComponent<TargetScript>()._MeshRenderer.material.color.r, 2)));
         Assert.All(stages.Take(3), s => Assert.NotNull(s.transform.Find("ShapeHolder").Find("Diamond")));
         Assert.NotNull(stages[3].transform.Find("ShapeHolder").Find("Chest(Clone)"));
     }
@@ -93,6 +95,9 @@ public class PlayTests : GameTest
         Assert.Equal("27", TextOf("LevelScoreText"));
         Assert.Equal("Best: 27", TextOf("LevelBestText"));
         Assert.Equal("10", TextOf("DiamondText"));
+        // The spin counts the stack's own turn, so the chest (local 270 at the 90-degree stage)
+        // ends at 180 whatever that turn was, less up to a frame's spin of 24.
+        Assert.InRange(FindAll<ChestScript>()[0].transform.eulerAngles.y, 156f, 180.01f);
 
         Button("Play");
         FrameDriver.Advance(0.5f);
@@ -249,11 +254,11 @@ public class PlayTests : GameTest
     {
         LaunchLevel(this, Level(new[] { 3, 3, 3, 3 }, sizes: "Two"));
         Transform ring = Named("RhythmRing").transform;
-        Assert.Equal(2f, ring.localScale.x, 2);
+        Assert.Equal(1f, ring.localScale.x, 2);
         AudioSource music = Named("Music").GetComponent<AudioSource>();
         music.clip.SetData(Enumerable.Repeat(0.5f, music.clip.samples).ToArray(), 0);
         FrameDriver.Advance(0.5f);
-        Assert.True(ring.localScale.x > 2.2f);
+        Assert.InRange(ring.localScale.x, 1.2f, 1.5f);
 
         List<Transform> pieces = Pieces(FindAll<StageScript>()[0]);
         Assert.Equal(new[] { 0, 9 }, pieces.Select(p => p.GetChild(0).gameObject.layer));

@@ -57,14 +57,15 @@ public class SplashTests : GameTest
         Relaunch();
         Launch();
         Assert.Equal(1, Logged("Download game_version from"));
-        Assert.Equal(0, Logged("Download game_setting from") + Logged("Download user_level from") + Logged("Download iap_data from"));
+        Assert.Equal(0, Logged("Download game_setting from") + Logged("Download song_data from") + Logged("Download user_level from") + Logged("Download iap_data from"));
+        Assert.NotEqual(string.Empty, ConfigScript.MUSIC_SEQUENCE);
         Assert.Equal("YOUR_IRONSOURCE_APP_KEY", ConfigManager.Instance.ConfigGameSetting.IRONSRC_ANDROID_KEY);
         Assert.Equal(2, PlayerPrefs.GetInt("Pref_Session_Count"));
 
         Relaunch();
         Application.version = "2.0";
         Launch();
-        Assert.Equal(1, Logged("Download game_setting from"));
+        Assert.Equal((1, 1), (Logged("Download game_setting from"), Logged("Download song_data from")));
         Assert.Equal(1, Logged("Clear Cache Version:2.0,1.0"));
     }
 

@@ -92,7 +92,7 @@ namespace Cysano
                 if(GameDetails.instance.isVibrationOn)                
                     MMVibrationManager.Haptic(HapticTypes.LightImpact);
                 GUIManager.instance.UpdateDiamond(1);
-                SoundManager.instance.PlayPlayerFX("Diamond", GameDetails.instance.playerLevel + 1);                
+                SoundManager.instance.PlayPlayerFX("Diamond", pitch);                
                 GUIManager.instance.ScoreUpdate(1);
                 other.collider.GetComponentInParent<ShapeHolder>().MoveDown(false);
                 other.collider.enabled = false;

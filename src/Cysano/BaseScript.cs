@@ -161,8 +161,8 @@ namespace Cysano
             for (int i = 0; i < _colors.Count; i++) 
             {
 		  		// Keys are spread evenly from 0 to 1, e.g. 3 colours give times 0, 0.5 and 1. A
-		  		// single colour divides by zero.
-		  		float fN = ((1.0f / (_colors.Count - 1)) * i);
+		  		// single colour sits at 0.
+		  		float fN = ((1.0f / Mathf.Max(_colors.Count - 1, 1)) * i);
 		  		colorKey[i].color = _colors[i];
 		  		colorKey[i].time = fN;
           		alphakey[i].alpha = 1f;

@@ -93,7 +93,7 @@ namespace Cysano
             angleTracker = transform.localRotation.eulerAngles.y;
             // Offset from the stage and parent angles is added so the spin ends facing the same
             // way after four full turns.
-            angleDiff = stageAngle + transform.GetComponentInParent<Transform>().localEulerAngles.y;
+            angleDiff = stageAngle + transform.parent.localEulerAngles.y;
 
             // 1440 degrees is four full turns on top of that offset.
             maxAngle = 1440 + angleDiff;

@@ -208,12 +208,13 @@ namespace Cysano
 				mainMenuUI.vibrationCross.SetActive(true);
 			}
 
-			// A non-empty remote value replaces the default skip delay. An empty value keeps
-			// ConfigScript's value.
+			// A remote value that reads as a number (with a dot for decimals) replaces the default
+			// skip delay. An empty or unreadable value keeps ConfigScript's value.
 			string skipTimeValue = FirebaseManager.instance.GetStringValueRemoteConfig("SKIP_BUTTON_TIME");
-			if (skipTimeValue.Length > 0)
+			float skipTime;
+			if (float.TryParse(skipTimeValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out skipTime))
 			{
-				ConfigScript.SKIP_BUTTON_TIME = float.Parse(skipTimeValue);
+				ConfigScript.SKIP_BUTTON_TIME = skipTime;
 			}
 			skipBtnTime = ConfigScript.SKIP_BUTTON_TIME;
 			currentSkipBtnTime = skipBtnTime;
@@ -741,6 +742,8 @@ namespace Cysano
 			levelEndTime = Time.realtimeSinceStartup;
 			playedTime += (levelEndTime - levelStartTime);
 			GameDetails.instance.totalPlayingTime += (levelEndTime - levelStartTime);
+			// A revive plays on from here, so its time is counted from this end.
+			levelStartTime = levelEndTime;
 
 			string songName = BaseScript.instance.CurrentLevelInfo.MusicName;
 			int songIndex = SoundManager.instance.GetMusicIndex(songName);

@@ -47,9 +47,9 @@ public class ObjectRhythmScale : MonoBehaviour
 
         float barScale = Mathf.Lerp(this.outputScaleMin, this.outputScaleMax, newScale);
 
-        // barScale is added to the authored x/z, not multiplied. With the defaults the object is
-        // always 1 to 1.5 units wider than authored, e.g. t 0.5 adds 1.25.
-        this.transform.localScale = new Vector3(this.originalScale.x + barScale, this.transform.localScale.y, this.originalScale.y + barScale);
+        // barScale multiplies the authored x/z. With the defaults the object is 1 to 1.5 times
+        // its authored width, e.g. t 0.5 gives 1.25 times.
+        this.transform.localScale = new Vector3(this.originalScale.x * barScale, this.transform.localScale.y, this.originalScale.y * barScale);
 
         this.oldScale = newScale;
     }

@@ -90,10 +90,11 @@ namespace Cysano
     private void Start()
     {
         // Invariant culture makes "0.1" parse the same on devices that use comma decimals. Text
-        // that is not a number makes float.Parse throw.
-        if (SingletonMono<FirebaseManager>.instance.GetStringValueRemoteConfig("FIRE_RATE").Length > 0)
+        // that is not a number keeps ConfigScript's value.
+        float remoteFireRate;
+        if (float.TryParse(SingletonMono<FirebaseManager>.instance.GetStringValueRemoteConfig("FIRE_RATE"), NumberStyles.Float, CultureInfo.InvariantCulture, out remoteFireRate))
         {
-            ConfigScript.FIRE_RATE = float.Parse(SingletonMono<FirebaseManager>.instance.GetStringValueRemoteConfig("FIRE_RATE"), CultureInfo.InvariantCulture);
+            ConfigScript.FIRE_RATE = remoteFireRate;
         }
         fireRate = ConfigScript.FIRE_RATE;
         // The timer starts full, so the first shot waits one fireRate.

@@ -83,7 +83,7 @@ namespace Cysano
             // InitializeTheStage.
             for (int a = 1; a < totalObj; a++)
             {
-                color1 = BaseScript.instance.CurrentLevelInfo.ColorGradient.Evaluate((float)totalObj / (float)a);
+                color1 = BaseScript.instance.CurrentLevelInfo.ColorGradient.Evaluate((float)a / (float)totalObj);
                 color2 = darkCol;
 
                 // Pieces alternate between a gradient colour and darkCol. colorIndex is not reset
