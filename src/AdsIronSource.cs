@@ -184,7 +184,7 @@ public class AdsIronSource : AdsProvider
         // When AdHelper refuses, the show is reported as a failure rather than silently skipped.
         // The pending show is cleared first either way, so a refusal does not block later shows.
         this.showingInterstitial = false;
-        if (!Evvezo.Utils.AdHelper.CanShowInterstitial())
+        if (!AdHelper.CanShowInterstitial())
         {
             this.OnInterstitialFailed();
             return;
@@ -225,18 +225,12 @@ public class AdsIronSource : AdsProvider
 
     private void InterstitialAdLoadFailedEvent(IronSourceError error)
     {
-        Development.Log(string.Concat(new object[]
-        {
-            "Ads - IronSource interstitial not loaded, code: ",
-            error.getCode(),
-            ", description : ",
-            error.getDescription()
-        }));
+        Development.Log("Ads - IronSource interstitial not loaded, code: " + error.getCode() + ", description : " + error.getDescription());
         // Counts failures of the current request. The first failure makes it 1 and reloads, the
         // second makes it 2 and reloads, and the third makes it 3 and stops. That gives three load
         // attempts in all.
         ++this.nInterstitialAttempts;
-        if (this.nInterstitialAttempts < 3)
+        if (this.nInterstitialAttempts < MAX_INTERSTITIAL_ATTEMPTS)
         {
             IronSource.Agent.loadInterstitial();
         }
@@ -256,13 +250,7 @@ public class AdsIronSource : AdsProvider
 
     private void InterstitialAdShowFailEvent(IronSourceError error)
     {
-        Development.Log(string.Concat(new object[]
-        {
-            "Ads - IronSource interstitial not shown, code :  ",
-            error.getCode(),
-            ", description : ",
-            error.getDescription()
-        }));
+        Development.Log("Ads - IronSource interstitial not shown, code :  " + error.getCode() + ", description : " + error.getDescription());
         this.OnInterstitialFailed();
     }
 
@@ -334,13 +322,7 @@ public class AdsIronSource : AdsProvider
 
     private void RewardedVideoAdRewardedEvent(IronSourcePlacement ssp)
     {
-        Development.Log(string.Concat(new object[]
-        {
-            "Ads - IronSource rewarded video rewarded: amount = ",
-            ssp.getRewardAmount(),
-            " name = ",
-            ssp.getRewardName()
-        }));
+        Development.Log("Ads - IronSource rewarded video rewarded: amount = " + ssp.getRewardAmount() + " name = " + ssp.getRewardName());
         this.OnRewardVideoWatched();
 
     }
@@ -392,13 +374,7 @@ public class AdsIronSource : AdsProvider
     private void RewardedVideoAdShowFailedEvent(IronSourceError error)
     {
         Time.timeScale = 1;
-        Development.Log(string.Concat(new object[]
-        {
-            "Ads - IronSource rewarded video failed, code :  ",
-            error.getCode(),
-            ", description : ",
-            error.getDescription()
-        }));
+        Development.Log("Ads - IronSource rewarded video failed, code :  " + error.getCode() + ", description : " + error.getDescription());
         this.OnRewardVideoFailed();
     }
 }
