@@ -270,8 +270,8 @@ namespace Cysano
 				cParmam.Add("level", musicIndex);
 
 				cParmam.Add("unlock", "Default:unlocked automatically");
-				Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent("song_start", cParmam, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
-				Evvezo.Utils.SingletonMono<FirebaseManager>.Instance.LogEvent("song_start", cParmam);
+				AnalyticService.Instance.LogEvent("song_start", cParmam, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
+				FirebaseManager.Instance.LogEvent("song_start", cParmam);
 
 				levelStartTime = Time.realtimeSinceStartup;
 
@@ -345,8 +345,8 @@ namespace Cysano
 		{
 			Dictionary<string, object> parameters = new Dictionary<string, object>();
 			parameters.Add("name", btnName);
-			Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent(eventName, parameters, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
-			Evvezo.Utils.SingletonMono<FirebaseManager>.Instance.LogEvent(eventName, parameters);
+			AnalyticService.Instance.LogEvent(eventName, parameters, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
+			FirebaseManager.Instance.LogEvent(eventName, parameters);
 		}
 
 		/// <summary>
@@ -464,8 +464,8 @@ namespace Cysano
 					Dictionary<string, object> parameters = new Dictionary<string, object>();
 					parameters.Add("reward", "Revive");
 
-					Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent("videoads_finish", parameters, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
-					Evvezo.Utils.SingletonMono<FirebaseManager>.Instance.LogEvent("videoads_finish", parameters);
+					AnalyticService.Instance.LogEvent("videoads_finish", parameters, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
+					FirebaseManager.Instance.LogEvent("videoads_finish", parameters);
 
 					GameDetails.instance.rewardAdsCompleted = true;
 					// rewardAdsShown makes the next interstitial also wait for
@@ -568,8 +568,8 @@ namespace Cysano
 			float productPrice = IAPService.Instance.GetUSDPrice("com.evvezo.pamaspaceballz.noads");
 			parameters.Add("value", productPrice.ToString());
 
-			Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent("iap_click", parameters, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
-			Evvezo.Utils.SingletonMono<FirebaseManager>.Instance.LogEvent("iap_click", parameters);
+			AnalyticService.Instance.LogEvent("iap_click", parameters, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
+			FirebaseManager.Instance.LogEvent("iap_click", parameters);
 
 			// The price is rounded up and assigned, not added. For example, 2.49 gives 3.
 			GameDetails.instance.totalIAPRevenue = Mathf.CeilToInt(productPrice);
@@ -758,8 +758,8 @@ namespace Cysano
 				cParmam1.Add("name", songName);
 				cParmam1.Add("level", songIndex);
 				cParmam1.Add("unlock", "Default:unlocked automatically");
-				Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent("song_end", cParmam1, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
-				Evvezo.Utils.SingletonMono<FirebaseManager>.Instance.LogEvent("song_end", cParmam1);
+				AnalyticService.Instance.LogEvent("song_end", cParmam1, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
+				FirebaseManager.Instance.LogEvent("song_end", cParmam1);
 
 				Dictionary<string, object> cParmam = new Dictionary<string, object>();
 				cParmam.Add("name", songName);
@@ -775,8 +775,8 @@ namespace Cysano
 				Debug.Log("playtime:" + totalPlayTime);
 
 				cParmam.Add("playtime", totalPlayTime);
-				Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent("song_result", cParmam, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
-				Evvezo.Utils.SingletonMono<FirebaseManager>.Instance.LogEvent("song_result", cParmam);
+				AnalyticService.Instance.LogEvent("song_result", cParmam, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
+				FirebaseManager.Instance.LogEvent("song_result", cParmam);
 
 				// The text is set before the increment, so it shows the level just cleared.
 				string currLevelText = ConfigManager.instance.ConfigLocalization.GetTextByID(7);
@@ -785,8 +785,8 @@ namespace Cysano
 				GameDetails.instance.currentStage = 0;
 				Dictionary<string, object> cParmam2 = new Dictionary<string, object>();
 				cParmam2.Add("value", GameDetails.instance.playerLevel);
-				Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent("level_up", cParmam2, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
-				Evvezo.Utils.SingletonMono<FirebaseManager>.Instance.LogEvent("level_up", cParmam2);
+				AnalyticService.Instance.LogEvent("level_up", cParmam2, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
+				FirebaseManager.Instance.LogEvent("level_up", cParmam2);
 
 				// After the last level, the index wraps to 0. For example, with 5 levels,
 				// playerLevel 5 becomes 0.
@@ -800,8 +800,8 @@ namespace Cysano
 				cParmam3.Add("source", "GamePlay");
 				cParmam3.Add("value", GameDetails.instance.currenDiamondEarned);
 
-				Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent("currency_income", cParmam3, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
-				Evvezo.Utils.SingletonMono<FirebaseManager>.Instance.LogEvent("currency_income", cParmam3);
+				AnalyticService.Instance.LogEvent("currency_income", cParmam3, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
+				FirebaseManager.Instance.LogEvent("currency_income", cParmam3);
 
 				// Diamonds earned this level go into the saved total only here, or on a fail when
 				// no revive is offered.
@@ -876,8 +876,8 @@ namespace Cysano
 			cParmam.Add("obtsacle", obstacleOfFailure);
 			cParmam.Add("challenge", "obstacle");
 
-			Evvezo.Utils.SingletonMono<AnalyticService>.Instance.LogEvent("song_fail", cParmam, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
-			Evvezo.Utils.SingletonMono<FirebaseManager>.Instance.LogEvent("song_fail", cParmam);
+			AnalyticService.Instance.LogEvent("song_fail", cParmam, ANALYTIC_MODULE.ALL_EXCLUDE_APPSFLYER);
+			FirebaseManager.Instance.LogEvent("song_fail", cParmam);
 
 			GameDetails.instance.currentStage = 0;
 			levelMenuUI.playBtnGlowImg.sprite = levelMenuUI.retryGlowSprite;

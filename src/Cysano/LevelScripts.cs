@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Evvezo.Utils;
 /// <summary>
 /// JsonUtility cannot parse a top-level JSON array, so the level list is wrapped in an object.
 /// Field names here must match the JSON keys exactly.
@@ -81,9 +80,9 @@ public class LevelScripts : MonoBehaviour
     {
         // A non-empty remote value replaces the stored config. An empty one keeps whatever
         // ConfigScript.LEVEL_CONFIG already held.
-        if (SingletonMono<FirebaseManager>.Instance.GetStringValueRemoteConfig("LEVEL_CONFIG").Length > 0)
+        if (FirebaseManager.Instance.GetStringValueRemoteConfig("LEVEL_CONFIG").Length > 0)
         {
-            ConfigScript.LEVEL_CONFIG = SingletonMono<FirebaseManager>.Instance.GetStringValueRemoteConfig("LEVEL_CONFIG");
+            ConfigScript.LEVEL_CONFIG = FirebaseManager.Instance.GetStringValueRemoteConfig("LEVEL_CONFIG");
         }
         if (ConfigScript.LEVEL_CONFIG.Length > 0)
         {
@@ -94,9 +93,9 @@ public class LevelScripts : MonoBehaviour
             // Used only when neither remote nor stored config has any text.
             LevelList =  JsonUtility.FromJson<LevelList>(SplashScript.instance.BackUp());
         }
-        if (SingletonMono<FirebaseManager>.Instance.GetStringValueRemoteConfig("MUSIC_SEQUENCE").Length > 0)
+        if (FirebaseManager.Instance.GetStringValueRemoteConfig("MUSIC_SEQUENCE").Length > 0)
         {
-            ConfigScript.MUSIC_SEQUENCE = SingletonMono<FirebaseManager>.Instance.GetStringValueRemoteConfig("MUSIC_SEQUENCE");
+            ConfigScript.MUSIC_SEQUENCE = FirebaseManager.Instance.GetStringValueRemoteConfig("MUSIC_SEQUENCE");
         }
         // Same precedence as the level config: remote, then stored, then the built-in order below.
         if (ConfigScript.MUSIC_SEQUENCE.Length > 0)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
-using Evvezo.Utils;
 using DG.Tweening;
 using UnityEngine.EventSystems;
 
@@ -92,7 +91,7 @@ namespace Cysano
         // Invariant culture makes "0.1" parse the same on devices that use comma decimals. Text
         // that is not a number keeps ConfigScript's value.
         float remoteFireRate;
-        if (float.TryParse(SingletonMono<FirebaseManager>.instance.GetStringValueRemoteConfig("FIRE_RATE"), NumberStyles.Float, CultureInfo.InvariantCulture, out remoteFireRate))
+        if (float.TryParse(FirebaseManager.instance.GetStringValueRemoteConfig("FIRE_RATE"), NumberStyles.Float, CultureInfo.InvariantCulture, out remoteFireRate))
         {
             ConfigScript.FIRE_RATE = remoteFireRate;
         }
