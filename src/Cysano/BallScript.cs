@@ -130,7 +130,7 @@ namespace Cysano
                 if(GameDetails.instance.isVibrationOn)   
                     FindObjectOfType<PlayerScript>().CameraShake();
 
-                SoundManager.instance.PlayPlayerFX("Death", (1));
+                SoundManager.instance.PlayPlayerFX("Death", 1);
                 GameDetails.instance.levelFailed = true;
                 GUIManager.instance.LevelStatus(false);
                 this.gameObject.SetActive(false);

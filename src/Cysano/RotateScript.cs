@@ -29,7 +29,6 @@ namespace Cysano
     /// </summary>
     public void SetSettings(RotationElement[] _rotationElements)
 	{
-        rotationElements = new List<RotationElement>();
         rotationElements =_rotationElements.ToList();
         currentTime = rotationElements[rotationIndex].Duration;
         currentSpeed = rotationElements[rotationIndex].Speed;

@@ -9,7 +9,7 @@ namespace Cysano
     public class ShapeHolder : MonoBehaviour
     {
         [SerializeField]
-        private UnityEngine.Color darkCol;
+        private Color darkCol;
 
         [SerializeField]
         private Text shapeCountText, bossText;
@@ -18,9 +18,9 @@ namespace Cysano
         private Transform[] fxSpawnPos;
 
         private Vector2 displacement;
-        private UnityEngine.Color color1, color2;
+        private Color color1, color2;
         private ShapeData shapeData;
-        private UnityEngine.Color currentCol, emissionCol;
+        private Color currentCol, emissionCol;
         private float childPositionY, currentAngle, objPosY, width, length, curDispX, curDispZ, moveDownTime, rotSpeed = 10;
         private float objAngle;
         private float angle = 4;
@@ -83,7 +83,7 @@ namespace Cysano
             // InitializeTheStage.
             for (int a = 1; a < totalObj; a++)
             {
-                color1 = BaseScript.instance.CurrentLevelInfo.ColorGradient.Evaluate((float)a / (float)totalObj);
+                color1 = BaseScript.instance.CurrentLevelInfo.ColorGradient.Evaluate((float)a / totalObj);
                 color2 = darkCol;
 
                 // Pieces alternate between a gradient colour and darkCol. colorIndex is not reset
