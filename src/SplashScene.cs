@@ -433,7 +433,7 @@ public class SplashScene : MonoBehaviour
     public void AccessGame()
     {
         ShowLog("AccessGame From Splash Scene");
-        Cysano.Loading.instance.LoadGameScene("GameScene");
+        Cysano.Loading.instance.LoadGameScene(GameConsts.GAMEPLAY_SCENE);
     }
 
     public void ShowLog(string message)
