@@ -26,7 +26,7 @@ namespace Cysano
         private float angle = 4;
         private bool startRotating;
         private int ObjectDestroyed, totalObj;
-        int j = 0;
+        int sizeIndex = 0;
         private int colorIndex;
 
         public Transform[] FxSpawnPos
@@ -116,38 +116,38 @@ namespace Cysano
                     }
                     else
                     {
-                        // This cycles j through 1,2,3,4,0, giving sizes 0.8, 0.6, 0.8, 1, 1. j is
+                        // sizeIndex cycles through 1,2,3,4,0, giving sizes 0.8, 0.6, 0.8, 1, 1. It is
                         // never reset, so the pattern carries over between stages.
-                        j++;
-                        if(j > 4)
+                        sizeIndex++;
+                        if(sizeIndex > 4)
                         {
-                            j = 0;
+                            sizeIndex = 0;
                         }
-                        if (j == 0)
+                        if (sizeIndex == 0)
                         {
                            
                             width = 1;
                             length = 1;
                         }
-                        else if (j == 1)
+                        else if (sizeIndex == 1)
                         {
                             width = 0.8f;
                             length = 0.8f;
 
 
                         }
-                        else if (j == 2)
+                        else if (sizeIndex == 2)
                         {
                           
                             width = 0.6f;
                             length = 0.6f;
                         }
-                        else if (j == 3)
+                        else if (sizeIndex == 3)
                         {
                             width = 0.8f;
                             length = 0.8f;
                         }
-                        else if (j == 4)
+                        else if (sizeIndex == 4)
                         {
                             width = 1;
                             length = 1;
